@@ -26,9 +26,10 @@ public class SessionListPage : ComponentBase
     [Inject] private BrowserStorageService browserStorageService { get; set; } = null!;
     [Inject] private IUtilService utilService { get; set; } = null!;
     [Inject] private ISessionService sessionService { get; set; } = null!;
+    [Inject] private IConfiguration configuration { get; set; } = null!;
     private List<Session>? sessions { get; set; } = null!;
     private Session Session { get; set; } = new();
-    private User LoggedUser { get; set; } = new();
+    private Domain.Entities.User LoggedUser { get; set; } = new();
     private string SelectedOpt { get; set; } = "";
     private string Ddd { get; set; } = "";
 
@@ -243,7 +244,7 @@ public class SessionListPage : ComponentBase
             form.OpenElement(213, "div");
             form.AddAttribute(214, "class", "modal-footer");
             form.AddAttribute(215, "style", "border-top:none");
-            AddButton(form, 216, ButtonColor.Primary, EventCallback.Factory.Create<MouseEventArgs>(this, () => ModalDialogQrCode.Close()), null,
+            AddButton(form, 216, ButtonColor.Primary, EventCallback.Factory.Create<MouseEventArgs>(this, FecharModalQrCode), null,
                 content => content.AddContent(0, "Fechar"));
             form.CloseElement();
             form.CloseElement();
@@ -324,7 +325,7 @@ public class SessionListPage : ComponentBase
         try
         {
             // The company id from browser storage scopes every session query on this page.
-            LoggedUser = await browserStorageService.GetFromStorage<User>("user");
+            LoggedUser = await browserStorageService.GetFromStorage<Domain.Entities.User>("user");
             sessions = await sessionService.GetAll(LoggedUser.CompanyId);
         }
         catch (Exception ex)
@@ -422,7 +423,7 @@ public class SessionListPage : ComponentBase
     private async Task OpenModalQrCode(string apiId)
     {
         HttpClient client = new HttpClient();
-        HttpResponseMessage response = await client.GetAsync($"https://api.messaging.example/api/sessao/obterqrcode/{apiId}");
+        HttpResponseMessage response = await client.GetAsync($"{configuration["MessagingApi"]}/api/sessao/obterqrcode/{apiId}");
 
         // Non-OK responses end here silently: no modal and no alert.
         if (response.StatusCode == HttpStatusCode.OK)
@@ -456,7 +457,7 @@ public class SessionListPage : ComponentBase
         ModalDialogSend.Open();
     }
 
-    private async void FecharModalQrCode()
+    private async Task FecharModalQrCode()
     {
         try
         {
@@ -514,7 +515,7 @@ public class SessionListPage : ComponentBase
             var content = new StringContent(JsonSerializer.Serialize(json), new MediaTypeHeaderValue("application/json"));
 
             HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.PostAsync($"https://api.messaging.example/api/cliente/enviarMensagem/{this.ApiIdSend}", content);
+            HttpResponseMessage response = await client.PostAsync($"{configuration["MessagingApi"]}/api/cliente/enviarMensagem/{this.ApiIdSend}", content);
             
             // Only an OK status shows the success alert and clears the message text. The DDD and
             // number are kept for the next send.

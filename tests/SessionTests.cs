@@ -101,6 +101,11 @@ public sealed class SessionTests : PortalTest, IAsyncLifetime
         await Connect(connectedMeanwhile);
         await browser.Click("Não Conectado", browser.Row("98765-4321"));
         Assert.Equal(new[] { "Sessão já conectada" }, browser.Alerts);
+
+        await api.StopAsync();
+        await browser.Click("Não Conectado", browser.Row("98765-4321"));
+        Assert.Contains("Connection refused", browser.Alerts[1]);
+        Assert.Empty(browser.App.FindAll(".modal"));
     }
 
     [Fact]

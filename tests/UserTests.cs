@@ -108,6 +108,11 @@ public sealed class UserTests : PortalTest
         browser = await Open("/user/list", cpf: null);
 
         await browser.Click("", browser.Row("Maria Souza").QuerySelector(".btn-secondary")!.ParentElement);
+        await browser.Type("Name", "Nome Cancelado");
+        await browser.Click("Cancelar");
+        Assert.Contains(browser.Rows, r => r.Contains("Maria Souza"));
+
+        await browser.Click("", browser.Row("Maria Souza").QuerySelector(".btn-secondary")!.ParentElement);
         Assert.Equal("Maria Souza", browser.App.Find("#Name").GetAttribute("value"));
         await browser.Type("Name", "Maria Silva");
         await browser.Click("Salvar");

@@ -1,6 +1,6 @@
 namespace GarreMex.Domain.Entities;
 
-public class User
+public record User
 {
     public ushort UserId { get; set; }
     public uint CompanyId { get; set; }

@@ -352,7 +352,7 @@ public class SessionListPage : ComponentBase
                 return;
             }
 
-            if (!utilService.IsUInteger(Ddd))
+            if (!utilService.IsUInteger(Ddd) || Ddd.Length != 2 || uint.Parse(Ddd) < 11)
             {
                 await jsRuntime.InvokeVoidAsync("alert", "Informe o DDD com um número entre 11 e 99");
                 return;
@@ -422,29 +422,36 @@ public class SessionListPage : ComponentBase
 
     private async Task OpenModalQrCode(string apiId)
     {
-        HttpClient client = new HttpClient();
-        HttpResponseMessage response = await client.GetAsync($"{configuration["MessagingApi"]}/api/sessao/obterqrcode/{apiId}");
-
-        // Non-OK responses end here silently: no modal and no alert.
-        if (response.StatusCode == HttpStatusCode.OK)
+        try
         {
-            string jsonString = await response.Content.ReadAsStringAsync();
-            SessionQrCodeReturn? rsp = JsonSerializer.Deserialize<SessionQrCodeReturn>(jsonString);
+            using HttpClient client = new HttpClient();
+            using HttpResponseMessage response = await client.GetAsync($"{configuration["MessagingApi"]}/api/sessao/obterqrcode/{apiId}");
 
-            // A successful response is read as SessionQrCodeReturn. When sucesso is not true, the
-            // same body is read again as SessionErrorReturn to get its erro text.
-            if (rsp!.sucesso == true)
+            // Non-OK responses end here silently: no modal and no alert.
+            if (response.StatusCode == HttpStatusCode.OK)
             {
-                // Opening before assigning the image works because the re-render after the handler
-                // completes picks up the new QrcodeImage.
-                ModalDialogQrCode.Open();
-                QrcodeImage = rsp!.qrImagePngBase64!;
+                string jsonString = await response.Content.ReadAsStringAsync();
+                SessionQrCodeReturn? rsp = JsonSerializer.Deserialize<SessionQrCodeReturn>(jsonString);
+
+                // A successful response is read as SessionQrCodeReturn. When sucesso is not true, the
+                // same body is read again as SessionErrorReturn to get its erro text.
+                if (rsp!.sucesso == true)
+                {
+                    // Opening before assigning the image works because the re-render after the handler
+                    // completes picks up the new QrcodeImage.
+                    ModalDialogQrCode.Open();
+                    QrcodeImage = rsp!.qrImagePngBase64!;
+                }
+                else
+                {
+                    SessionErrorReturn? rspError = JsonSerializer.Deserialize<SessionErrorReturn>(jsonString);
+                    await jsRuntime.InvokeVoidAsync("alert", rspError!.erro);
+                }
             }
-            else
-            {
-                SessionErrorReturn? rspError = JsonSerializer.Deserialize<SessionErrorReturn>(jsonString);
-                await jsRuntime.InvokeVoidAsync("alert", rspError!.erro);
-            }
+        }
+        catch (Exception ex)
+        {
+            await jsRuntime.InvokeVoidAsync("alert", ex.Message);
         }
     }
 
@@ -514,8 +521,8 @@ public class SessionListPage : ComponentBase
             };
             var content = new StringContent(JsonSerializer.Serialize(json), new MediaTypeHeaderValue("application/json"));
 
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.PostAsync($"{configuration["MessagingApi"]}/api/cliente/enviarMensagem/{this.ApiIdSend}", content);
+            using HttpClient client = new HttpClient();
+            using HttpResponseMessage response = await client.PostAsync($"{configuration["MessagingApi"]}/api/cliente/enviarMensagem/{this.ApiIdSend}", content);
             
             // Only an OK status shows the success alert and clears the message text. The DDD and
             // number are kept for the next send.

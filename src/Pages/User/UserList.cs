@@ -365,7 +365,7 @@ public class UserList : ComponentBase
         }
         else
         {
-            User = users.Where(u => u.UserId == IdUser).ToList()[0];
+            User = users.Where(u => u.UserId == IdUser).ToList()[0] with { };
         }
 
         ModalDialog.Open();

@@ -20,7 +20,7 @@ namespace GarreMex.Pages.Charts
         {
             builder.OpenComponent<DoughnutChart>(0);
             // Stores the rendered chart so that OnAfterRenderAsync can initialise it.
-            builder.AddComponentReferenceCapture(1, __value => { doughnutChart = (DoughnutChart)__value; });
+            builder.AddComponentReferenceCapture(1, value => { doughnutChart = (DoughnutChart)value; });
             builder.CloseComponent();
         }
 
@@ -49,7 +49,7 @@ namespace GarreMex.Pages.Charts
             doughnutChartDataset.Data = this.DataIn;
             // One colour is produced per value, so the colour list lines up with the data. DataIn
             // must be set before initialisation, or this throws.
-            doughnutChartDataset.BackgroundColor = GetRandomBackgroundColors(this.DataIn.Count);
+            doughnutChartDataset.BackgroundColor = GetBackgroundColors(this.DataIn.Count);
 
             this.chartData.Datasets = new List<IChartDataset>();
             this.chartData.Datasets.Add(doughnutChartDataset);
@@ -78,13 +78,13 @@ namespace GarreMex.Pages.Charts
 
         #region Additional methods
 
-        private List<string> GetRandomBackgroundColors(int numberOfColors)
+        private List<string> GetBackgroundColors(int numberOfColors)
         {
             List<string> colors = new List<string>();
 
             for (int i = 0; i < numberOfColors; i++)
             {
-                // Colours are taken in palette order, not at random, and wrap with the modulo, so
+                // Colours are taken in palette order and wrap with the modulo, so
                 // with the twelve-colour palette slice 12 reuses the colour of slice 0 and any
                 // number of slices gets a colour.
                 colors.Add(this.backgroundColors[i % this.backgroundColors.Length]);

@@ -85,7 +85,7 @@ public class SessionListPage : ComponentBase
             builder.AddComponentParameter(18, "Class", "table table-hover table-bordered");
             // The grid gets the current list instance. Each handler replaces the field with a new
             // list rather than mutating it, so the next render passes the new data.
-            builder.AddComponentParameter(19, "Data", (IEnumerable<Session>)sessions);
+            builder.AddComponentParameter(19, "Data", sessions);
             builder.AddComponentParameter(20, "FixedHeader", true);
             builder.AddComponentParameter(21, "Height", 800f);
             builder.AddComponentParameter(22, "Responsive", true);
@@ -440,7 +440,7 @@ public class SessionListPage : ComponentBase
                     // Opening before assigning the image works because the re-render after the handler
                     // completes picks up the new QrcodeImage.
                     ModalDialogQrCode.Open();
-                    QrcodeImage = rsp!.qrImagePngBase64!;
+                    QrcodeImage = rsp.qrImagePngBase64!;
                 }
                 else
                 {
@@ -515,9 +515,9 @@ public class SessionListPage : ComponentBase
         try
         {
             var json = new EnviarMensagem(){
-                ddd = (this.DddSend),
-                numero = (this.NumberSend),
-                texto = (this.MessageSend)
+                ddd = this.DddSend,
+                numero = this.NumberSend,
+                texto = this.MessageSend
             };
             var content = new StringContent(JsonSerializer.Serialize(json), new MediaTypeHeaderValue("application/json"));
 
@@ -528,7 +528,6 @@ public class SessionListPage : ComponentBase
             // number are kept for the next send.
             if (response.StatusCode == HttpStatusCode.OK)
             {
-                string result = await response.Content.ReadAsStringAsync();
                 await jsRuntime.InvokeVoidAsync("alert", "Mensagem enviada com sucesso");
                 this.MessageSend = "";
             }

@@ -76,7 +76,7 @@ public class UserList : ComponentBase
             builder.AddMarkupContent(16, "<br>\r\n            ");
             builder.OpenComponent<BlazorBootstrap.Grid<Domain.Entities.User>>(17);
             builder.AddComponentParameter(18, "Class", "table table-hover table-bordered");
-            builder.AddComponentParameter(19, "Data", (IEnumerable<Domain.Entities.User>)users);
+            builder.AddComponentParameter(19, "Data", users);
             builder.AddComponentParameter(20, "FixedHeader", true);
             builder.AddComponentParameter(21, "Height", 800f);
             builder.AddComponentParameter(22, "Responsive", true);
